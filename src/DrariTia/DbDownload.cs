@@ -26,7 +26,7 @@ namespace DrariTia
             // GetClosestMVar, so the disk file is not touched until every step has finished.
             SQLiteConnection db = Support.OpenDB("Data Source=:memory:;Version=3");
             Support.CreateStoredDbTables(db);
-            GetWebFile(db, "https://adip.faa.gov/publishedAirports/all-airport-data.xlsx");
+            GetWebFile(db, Support.WebAddress("https://adip.faa.gov/publishedAirports/all-airport-data.xlsx"));
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace DrariTia
         {
             int linecount = 0;
             // Go get data via URL
-            Uri uri = new("https://weather.ral.ucar.edu/surface/stations.txt");
+            Uri uri = new(Support.WebAddress("https://weather.ral.ucar.edu/surface/stations.txt"));
             using (HttpClientHandler? handler = new())
             {
                 using (HttpClient client = new(handler)
@@ -166,7 +166,7 @@ namespace DrariTia
                             Application.DoEvents();
                             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
                             var s = await response.Content.ReadAsStringAsync();
-                            foreach (string line in s.Split("\n"))
+                            foreach (string line in s.Split('\n'))
                             {
                                 linecount++;
                                 if (linecount % 800 == 0)

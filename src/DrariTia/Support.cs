@@ -26,6 +26,19 @@ namespace DrariTia
         static public string apDbConnectString = string.Format("Data Source={0};Version=3", apDbFile);
 
         /// <summary>
+        /// When the setting DRARITIA_WEB_ROOT is set, a web address is fetched from
+        /// &lt;root&gt;/&lt;host&gt;&lt;path and query&gt; instead; unset, the address stays as it is.
+        /// </summary>
+        static public string WebAddress(string url)
+        {
+            string root = Environment.GetEnvironmentVariable("DRARITIA_WEB_ROOT");
+            if (string.IsNullOrEmpty(root))
+                return url;
+            Uri uri = new Uri(url);
+            return string.Format("{0}/{1}{2}", root.TrimEnd('/'), uri.Host, uri.PathAndQuery);
+        }
+
+        /// <summary>
         /// The message box is modal and blocks until the user dismisses it.
         /// </summary>
         static public void showMsgBox(string msg)

@@ -111,7 +111,7 @@ namespace ExtendedForecast
             setColWidth("mdl_Sky", 150, "Sky\nFt AGL");
             setColWidth("mdl_Conditions", 150, "Conditions");
 
-            WebView_MOS.CoreWebView2.Navigate("https://www.weather.gov/mdl/nbm_text");
+            WebView_MOS.CoreWebView2.Navigate(DrariTia.Support.WebAddress("https://www.weather.gov/mdl/nbm_text"));
         }
         /// <summary>
         /// MinimumWidth is set equal to the width, so the user cannot shrink a column below its
@@ -175,6 +175,7 @@ namespace ExtendedForecast
 
             getMdlForecast(apList);
 
+            updInProgress = false;
             timer.Enabled = true;
             doUpdate = true;
         }
@@ -192,12 +193,12 @@ namespace ExtendedForecast
 
             foreach (var key in apList.AllKeys)
             {
-                stations = string.Format("{0},{1}", stations, key.Split("|")[0]);
+                stations = string.Format("{0},{1}", stations, key.Split('|')[0]);
             }
             // The loop prefixes every station with a comma, so the leading one is stripped. Keys
             // "A","B" give ",A,B" and then "A,B".
             stations = Regex.Replace(stations, @"^,", "");
-            WebView_MOS.CoreWebView2.Navigate(string.Format("https://www.weather.gov/mdl/nbm_text?ele=nbs,nbe&sta={0}", stations));
+            WebView_MOS.CoreWebView2.Navigate(DrariTia.Support.WebAddress(string.Format("https://www.weather.gov/mdl/nbm_text?ele=nbs,nbe&sta={0}", stations)));
 
             int lastLen = 0;
             int readCnt = 0;
@@ -257,7 +258,7 @@ namespace ExtendedForecast
             string[] forecastTimes = new string[23];
             try
             {
-                var match = Regex.Match(data, @"\s+[0-9A-Z]{3,4}\s+NBM.+NBS.+(\d{1,2})/(\d{1,2})/(\d{4}).+UTC");
+                var match = Regex.Match(data, @"\s+[0-9A-Z]{3,4}\s+NBM.+NBS.+?(\d{1,2})/(\d{1,2})/(\d{4}).+UTC");
                 if (!match.Success)
                     return forecastTimes;
 
@@ -303,7 +304,7 @@ namespace ExtendedForecast
         {
             bool startAt00 = Regex.IsMatch(data, @"UTC\s+00");
 
-            var match = Regex.Match(data, @"\s+[0-9A-Z]{3,4}\s+NBM.+NBE.+(\d{1,2})/(\d{1,2})/(\d{4}).+UTC");
+            var match = Regex.Match(data, @"\s+[0-9A-Z]{3,4}\s+NBM.+NBE.+?(\d{1,2})/(\d{1,2})/(\d{4}).+UTC");
             if (match.Success)
             {
                 string[] forecastTimes = new string[15];
@@ -564,8 +565,8 @@ namespace ExtendedForecast
             var pzr = Regex.Split(data[colVis].Trim(), @"[ |]+");
             var txn = Regex.Split(data[colSky].Trim(), @"[ |]+");
 
-            int dist = int.Parse(apList[apId].Split("|")[0]);
-            int brg = int.Parse(apList[apId].Split("|")[1]);
+            int dist = int.Parse(apList[apId].Split('|')[0]);
+            int brg = int.Parse(apList[apId].Split('|')[1]);
 
             for (int i = 0; i < times.Length; i++)
             {
@@ -634,8 +635,8 @@ namespace ExtendedForecast
             var cig = Regex.Split(data[colConditions].Trim(), @"[ |]+");
 
 
-            int dist = int.Parse(apList[apId].Split("|")[0]);
-            int brg = int.Parse(apList[apId].Split("|")[1]);
+            int dist = int.Parse(apList[apId].Split('|')[0]);
+            int brg = int.Parse(apList[apId].Split('|')[1]);
 
             for (int i = 0; i < times.Length; i++)
             {

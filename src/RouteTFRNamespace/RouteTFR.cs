@@ -1,6 +1,7 @@
 namespace RouteTFRNamespace
 {
     using HtmlAgilityPack;
+    using HtmlDocument = HtmlAgilityPack.HtmlDocument;
     using DrariTia;
     using System;
     using System.Data;
@@ -442,7 +443,7 @@ namespace RouteTFRNamespace
             string dbFile = Path.Combine(Support.GetGarveVelAppPath(), "tfrDB.sqlite");
             if (!File.Exists(dbFile))
             {
-                _ = SQLiteConnection.CreateFile(dbFile);
+                SQLiteConnection.CreateFile(dbFile);
                 tfrDB = new SQLiteConnection(string.Format("Data Source={0};Version=3", dbFile));
                 tfrDB.Open();
                 // mark drives the delete cycle in DoTfrApiGet. A TFR has one header row and
@@ -493,7 +494,7 @@ namespace RouteTFRNamespace
             //then re add them as you go
             //finally, check for ones still marked and delete
             MarkAllForDelete();
-            Uri tfrGetUrl = new Uri("http://tfr.faa.gov/tfr2/list.html");
+            Uri tfrGetUrl = new Uri(Support.WebAddress("http://tfr.faa.gov/tfr2/list.html"));
             using HttpClientHandler handler = new HttpClientHandler();
             using (HttpClient client = new HttpClient(handler) { BaseAddress = tfrGetUrl })
             {
@@ -702,7 +703,7 @@ namespace RouteTFRNamespace
                 return;
             }
             string tfrNumberUseDash = Regex.Replace(tfrNumber, "/", "_");
-            Uri tfrPageUri = new Uri(string.Format("https://tfr.faa.gov/save_pages/detail_{0}.html", tfrNumberUseDash));
+            Uri tfrPageUri = new Uri(Support.WebAddress(string.Format("https://tfr.faa.gov/save_pages/detail_{0}.html", tfrNumberUseDash)));
             using HttpClientHandler handler = new HttpClientHandler();
             using HttpClient client = new HttpClient(handler) { BaseAddress = tfrPageUri };
             using HttpResponseMessage response = await client.GetAsync(tfrPageUri);
