@@ -69,7 +69,12 @@ namespace DrariTia
         private void Tfr_dataGridView_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             string link = routeTfr.GetTfrDetailLink(e.RowIndex);
-            if (link != null)
+            if (link == null)
+                return;
+            // Mono on Unix cannot shell-execute a URL, so hand it to xdg-open.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", link);
+            else
                 Process.Start(link);
         }
     }

@@ -34,18 +34,17 @@ namespace DrariTia
             // 
             // Msg_label
             // 
-            this.Msg_label.AutoSize = true;
             this.Msg_label.Font = new System.Drawing.Font("Segoe UI", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point);
             this.Msg_label.Location = new System.Drawing.Point(20, 20);
-            this.Msg_label.MaximumSize = new System.Drawing.Size(320, 0);
             this.Msg_label.Name = "Msg_label";
+            this.Msg_label.Size = new System.Drawing.Size(320, 160);
             this.Msg_label.TabIndex = 0;
             // 
             // Ok_button
             // 
             this.Ok_button.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
             this.Ok_button.DialogResult = System.Windows.Forms.DialogResult.OK;
-            this.Ok_button.Location = new System.Drawing.Point(140, 150);
+            this.Ok_button.Location = new System.Drawing.Point(140, 185);
             this.Ok_button.Name = "Ok_button";
             this.Ok_button.Size = new System.Drawing.Size(80, 28);
             this.Ok_button.TabIndex = 1;
@@ -56,7 +55,7 @@ namespace DrariTia
             this.AcceptButton = this.Ok_button;
             this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(360, 190);
+            this.ClientSize = new System.Drawing.Size(360, 225);
             this.Controls.Add(this.Ok_button);
             this.Controls.Add(this.Msg_label);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
