@@ -8,8 +8,8 @@ namespace DrariTia
     {
         private RouteTFR routeTfr;
         private string mdlAp, mdlApDist, mdlApBrg;
-        // Created once and only hidden, so that its hourly refresh keeps a live grid.
-        private readonly Forecast forecast = new Forecast();
+        // Created on first use and then only hidden, so that its hourly refresh keeps a live grid.
+        private Forecast forecast;
 
         public MainForm()
         {
@@ -52,6 +52,7 @@ namespace DrariTia
 
         private void Forecast_button_Click(object sender, EventArgs e)
         {
+            forecast ??= new Forecast();
             forecast.getMdlWeather(mdlAp, mdlApDist, mdlApBrg);
             forecast.Show();
         }
