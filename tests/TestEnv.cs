@@ -151,12 +151,16 @@ namespace Tests
                 new DbDownload().ShowDialog();
         }
 
-        public static List<object[]> Query(string dbFile, string sql)
+        /// <summary>Runs sql on dbFile with values bound in order to its ? parameters.</summary>
+        public static List<object[]> Query(string dbFile, string sql, params object[] values)
         {
             List<object[]> rows = new List<object[]>();
             using (SQLiteConnection db = Support.OpenDB(string.Format("Data Source={0};Version=3", dbFile)))
-            using (SQLiteDataReader r = new SQLiteCommand(sql, db).ExecuteReader())
+            using (SQLiteCommand cmd = new SQLiteCommand(sql, db))
             {
+                foreach (object value in values)
+                    cmd.Parameters.Add(new SQLiteParameter { Value = value });
+                using SQLiteDataReader r = cmd.ExecuteReader();
                 while (r.Read())
                 {
                     object[] row = new object[r.FieldCount];

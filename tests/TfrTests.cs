@@ -22,7 +22,7 @@ namespace Tests
             form.Controls.Add(active);
             form.Show();
             RouteTFR tfr = new RouteTFR(grid, active);
-            WaitFor(() => Query(tfrDb, "select lat from tfr where lat is not null and tfrId = '" + lastTfr + "'").Any());
+            WaitFor(() => Query(tfrDb, "select lat from tfr where lat is not null and tfrId = ?", lastTfr).Any());
             return tfr;
         }
 
@@ -74,7 +74,7 @@ namespace Tests
                     File.WriteAllLines(list, oldList.Split('\n').Where(l => !l.Contains("6/3456")).Select(l => l.Replace("12/10/2026", "12/13/2026")));
                     File.WriteAllText(detail, oldDetail.Replace("December 20", "December 21").Replace("Radius: 15", "Radius: 20"));
                     Start(out _, out _, "6/1234");
-                    WaitFor(() => !Query(tfrDb, "select tfrId from tfr where tfrId = '6/3456'").Any());
+                    WaitFor(() => !Query(tfrDb, "select tfrId from tfr where tfrId = ?", "6/3456").Any());
                 }
                 finally
                 {
