@@ -49,7 +49,7 @@ namespace Tests
                 Assert.Equal(1, settingsShown);
                 Assert.True(File.Exists(Path.Combine(Support.GetGarveVelAppPath(), "tfrDB.sqlite")));
 
-                Find<TextBox>(main, "Orig_textBox").Text = "DCA";
+                Find<TextBox>(main, "Orig_textBox").Text = " DCA";
                 Find<TextBox>(main, "Dest_textBox").Text = "KRIC";
                 Find<TextBox>(main, "Width_textBox").Text = "30";
                 Find<Button>(main, "Route_button").PerformClick();

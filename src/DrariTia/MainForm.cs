@@ -3,6 +3,7 @@ namespace DrariTia
     using ExtendedForecast;
     using RouteTFRNamespace;
     using System.Diagnostics;
+    using System.Text.RegularExpressions;
 
     public partial class MainForm : Form
     {
@@ -32,16 +33,18 @@ namespace DrariTia
         private void Route_button_Click(object sender, EventArgs e)
         {
             Support.cursorWait(this);
-            string orig = Orig_textBox.Text;
-            string dest = Dest_textBox.Text;
-            if (Support.ValidateRouteData(orig, dest, Width_textBox.Text))
+            // The route check ignores white space in the fields, so the lookups below drop it too.
+            string orig = Regex.Replace(Orig_textBox.Text, "\\s", "");
+            string dest = Regex.Replace(Dest_textBox.Text, "\\s", "");
+            string width = Regex.Replace(Width_textBox.Text, "\\s", "");
+            if (Support.ValidateRouteData(orig, dest, width))
             {
                 int dist = 0;
                 int bearing = 0;
                 Support.GetDistanceAndBearing(orig, dest, ref dist, ref bearing);
                 Dist_label.Text = string.Format("Distance: {0} nm", dist);
                 Bearing_label.Text = string.Format("Bearing: {0}° magnetic", bearing);
-                routeTfr.NewRoute(orig, dest, Width_textBox.Text);
+                routeTfr.NewRoute(orig, dest, width);
                 mdlAp = string.Format("{0},{1}", orig, dest);
                 mdlApDist = string.Format("0,{0}", dist);
                 mdlApBrg = string.Format("0,{0}", bearing);
