@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -16,6 +18,23 @@ namespace Tests
             {
                 AirportDb();
                 File.Delete(Support.GetApDbFile());
+                // A failed download says so, closes the window and writes nothing.
+                string sheet = Path.Combine(Www, "adip.faa.gov", "publishedAirports", "all-airport-data.xlsx");
+                File.Move(sheet, sheet + ".off");
+                List<string> failed;
+                try
+                {
+                    DateTime end = DateTime.Now.AddSeconds(30);
+                    using (WhenShown<DbDownload>(d => d.Close(), () => DateTime.Now > end))
+                        failed = Messages(() => new DbDownload().ShowDialog());
+                }
+                finally
+                {
+                    File.Move(sheet + ".off", sheet);
+                }
+                Assert.Equal(new[] { "The airport database download failed\n\nClick OK to Continue" }, failed);
+                Assert.False(File.Exists(Support.GetApDbFile()));
+
                 new DbDownload().ShowDialog();
 
                 var rows = Query(Support.GetApDbFile(), "select id, icao, mvar, type, metar, taf, city, state, ARTCC from airports order by id")

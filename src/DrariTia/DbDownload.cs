@@ -16,17 +16,27 @@ namespace DrariTia
         }
 
         /// <summary>
-        /// Load only starts the work. GetWebFile is async void and not awaited, so Load returns at
-        /// once and each step resumes on the UI thread after its await.
+        /// Load only starts the work. It returns at the first await in GetWebFile, and each step
+        /// resumes on the UI thread after its await.
         /// </summary>
-        private void DbDownload_Load(object sender, EventArgs e)
+        private async void DbDownload_Load(object sender, EventArgs e)
         {
             UpdProgress(2);
             // The database is built in memory and copied to Support.apDbFile only at the end of
             // GetClosestMVar, so the disk file is not touched until every step has finished.
             SQLiteConnection db = Support.OpenDB("Data Source=:memory:;Version=3");
             Support.CreateStoredDbTables(db);
-            GetWebFile(db, Support.WebAddress("https://adip.faa.gov/publishedAirports/all-airport-data.xlsx"));
+            try
+            {
+                await GetWebFile(db, Support.WebAddress("https://adip.faa.gov/publishedAirports/all-airport-data.xlsx"));
+            }
+            catch (Exception)
+            {
+                // A failed download or an error status: nothing is written, and the user is told.
+                db.Close();
+                Support.showMsgBox("The airport database download failed\n\nClick OK to Continue");
+                Close();
+            }
         }
 
         /// <summary>
@@ -51,7 +61,7 @@ namespace DrariTia
             Application.DoEvents();
         }
 
-        private async void GetWebFile(SQLiteConnection db, string url)
+        private async Task GetWebFile(SQLiteConnection db, string url)
         {
             int emptyMvarCount = 0;
             Uri uri = new(url);
@@ -231,12 +241,12 @@ namespace DrariTia
                     UpdProgress();
                 double lat1 = (double)reader.GetDecimal(1);
                 double lon1 = (double)reader.GetDecimal(2);
-                SQLiteCommand cmd1 = new("select id, lat, lon, mvar from airports where mvar != '0' AND lat > @latMin AND lat < @latMax AND lon > @lonMin AND lon < @lonMax", db);
+                using SQLiteCommand cmd1 = new("select id, lat, lon, mvar from airports where mvar != '0' AND lat > @latMin AND lat < @latMax AND lon > @lonMin AND lon < @lonMax", db);
                 cmd1.Parameters.AddWithValue("@latMin", lat1 - 0.2);
                 cmd1.Parameters.AddWithValue("@latMax", lat1 + 0.2);
                 cmd1.Parameters.AddWithValue("@lonMin", lon1 - 0.2);
                 cmd1.Parameters.AddWithValue("@lonMax", lon1 + 0.2);
-                var reader1 = cmd1.ExecuteReader();
+                using var reader1 = cmd1.ExecuteReader();
                 while (reader1.Read())
                 {
                     double lat2 = (double)reader1.GetDecimal(1);
@@ -255,7 +265,7 @@ namespace DrariTia
                 {
                     try
                     {
-                        SQLiteCommand upd = new("update airports set mvar=@mvar where id=@id", db);
+                        using SQLiteCommand upd = new("update airports set mvar=@mvar where id=@id", db);
                         upd.Parameters.AddWithValue("@mvar", foundMvar);
                         upd.Parameters.AddWithValue("@id", reader.GetString(0));
                         upd.ExecuteNonQuery();
@@ -265,6 +275,7 @@ namespace DrariTia
                     }
                 }
             }
+            reader.Close();
             // Filter only airports and copy to "disk db" and save
             SQLiteConnection.CreateFile(Support.apDbFile);
             string cnString = string.Format($"Data Source={Support.apDbFile};Version=3");

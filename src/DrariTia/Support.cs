@@ -160,11 +160,12 @@ namespace DrariTia
         /// <summary>
         /// Spherical law of cosines. All four arguments must be in radians, as stored by MinSec2Rad
         /// and in the lat and lon columns. The result is the central angle in radians, not a
-        /// distance.
+        /// distance. Rounding can push the cosine of identical points just above 1, so it is held
+        /// at 1.
         /// </summary>
         static public double GetGCdist(double lat1, double lon1, double lat2, double lon2)
         {
-            return Math.Acos(Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lon1 - lon2));
+            return Math.Acos(Math.Min(1, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lon1 - lon2)));
         }
 
         /// <summary>
@@ -414,7 +415,7 @@ namespace DrariTia
         /// </summary>
         public static void LoadDefaultData(TextBox orig, TextBox dest, TextBox width)
         {
-            SQLiteConnection db = Support.OpenDB(string.Format("Data Source={0};Version=3", AirportDbPath()));
+            using SQLiteConnection db = Support.OpenDB(string.Format("Data Source={0};Version=3", AirportDbPath()));
 
             string cmdText = "select * from defaultData";
 
@@ -556,7 +557,7 @@ namespace DrariTia
                 cmd.Parameters.AddWithValue("@icao", icao);
                 string apIdFound = "";
                 string icaoFound = "";
-                SQLiteDataReader r = cmd.ExecuteReader();
+                using SQLiteDataReader r = cmd.ExecuteReader();
                 bool status = r.HasRows;
 
                 try
@@ -574,7 +575,7 @@ namespace DrariTia
                     {
                         // if the airport doesn't exist, (new data) insert it with mvar and type set to null
                         // this is possible due to the weather search mechanism
-                        InsertApDbEntry(db, id, "", 0, lat, lon, "", "W", metar, taf, "", "");
+                        InsertApDbEntry(db, id, icao, 0, lat, lon, "", "W", metar, taf, "", "");
                     }
                     return;
                 }
