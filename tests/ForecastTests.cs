@@ -42,12 +42,51 @@ namespace Tests
                 Assert.All(rows.Where(r => r.Cells[0].Value.ToString().Length == 15), r => Assert.StartsWith("2026-12-", (string)r.Cells[2].Value));
                 Assert.Equal("2026-12-13 15:00", rows[0].Cells[2].Value);
 
-                string[] Cells(string key) => rows.Single(r => (string)r.Cells[0].Value == key).Cells.Cast<DataGridViewCell>().Skip(3).Select(c => c.Value?.ToString()).ToArray();
+                string[] Cells(string key) => ForecastTests.Cells(forecast, key);
                 Assert.Equal(new[] { "KDCA", "0", "0", "V", "1/34", "1/34", "Calm", "10", "Clear", "Rain: 70%, Snow: 20%" }, Cells("2026-12-13:1500:0000:KDCA"));
                 Assert.Equal(new[] { "KDCA", "0", "0", "M", "8/48", "2/37", "220°@12", "4", "Broken at 2500", "Rain: 10%, Thuderstorm: 30%" }, Cells("2026-12-13:1800:0000:KDCA"));
                 Assert.Equal(new[] { Color.LightGreen, Color.LightBlue }, new[] { 1, 4 }.Select(i => rows[i].DefaultCellStyle.BackColor));
                 // An NBE row: no flight rule or visibility, the sky from the spread.
                 Assert.Equal(new[] { "KDCA", "0", "0", null, "11/52", "9/49", "220°@17G23", null, "Scattered at 0 to 800", "Rain: 60%, Thuderstorm: 20%" }, Cells("2026-12-16:1200:0000:KDCA"));
+                forecast.Dispose();
+            });
+        }
+
+        /// <summary>The cells of the grid row with this key, from the station on.</summary>
+        private static string[] Cells(Forecast forecast, string key)
+        {
+            return Find<DataGridView>(forecast, "dataGrid_MDL").Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == key)
+                .Cells.Cast<DataGridViewCell>().Skip(3).Select(c => c.Value?.ToString()).ToArray();
+        }
+
+        [Fact]
+        public void ColdBulletinKeepsEveryColumnInPlace()
+        {
+            OnUi(() =>
+            {
+                Forecast forecast = new Forecast();
+                forecast.getMdlWeather("KBWI", "25", "51");
+                forecast.Show();
+                WaitFor(() => Find<Button>(forecast, "btOk").Enabled);
+                // Temperatures below zero, and full 3-character NBS columns such as SKY 100.
+                Assert.Equal(new[] { "KBWI", "25", "51", "I", "-15/5", "-20/-4", "340°@12", "6", "Overcast at 800", "Rain: 70%, Snow: 20%" }, Cells(forecast, "2026-12-13:1800:0025:KBWI"));
+                Assert.Equal(new[] { "KBWI", "25", "51", "V", "-24/-12", "-27/-18", "340°@16G20", "10", "Broken at 6000", "Snow: 20%" }, Cells(forecast, "2026-12-14:0300:0025:KBWI"));
+                Assert.Equal(new[] { "KBWI", "25", "51", null, "-19/-3", "-23/-11", "310°@12G18", null, "Scattered at 2200 to 2500", "Rain: 30%, Thuderstorm: 20%" }, Cells(forecast, "2026-12-17:0000:0025:KBWI"));
+                forecast.Dispose();
+            });
+        }
+
+        [Fact]
+        public void AStationWithNoBulletinEndsTheWaitWithAnEmptyGrid()
+        {
+            OnUi(() =>
+            {
+                Forecast forecast = new Forecast();
+                // NBM names its stations by ICAO id, so DCA has no bulletin.
+                forecast.getMdlWeather("DCA", "0", "0");
+                forecast.Show();
+                WaitFor(() => Find<Button>(forecast, "btOk").Enabled, 60);
+                Assert.Empty(Find<DataGridView>(forecast, "dataGrid_MDL").Rows);
                 forecast.Dispose();
             });
         }

@@ -89,10 +89,10 @@ namespace Tests
                 throw new Exception(error.Message, error);
         }
 
-        /// <summary>Pumps messages until done holds, for at most 30 s.</summary>
-        public static void WaitFor(Func<bool> done)
+        /// <summary>Pumps messages until done holds, for at most the given seconds.</summary>
+        public static void WaitFor(Func<bool> done, int seconds = 30)
         {
-            DateTime end = DateTime.Now.AddSeconds(30);
+            DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!done())
             {
                 if (DateTime.Now > end)

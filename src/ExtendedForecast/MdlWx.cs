@@ -202,10 +202,13 @@ namespace ExtendedForecast
 
             int lastLen = 0;
             int readCnt = 0;
+            int pollCnt = 0;
             // The page fills the "demo" element a piece at a time. The text counts as complete
             // once it contains a closing pre tag and its length has stayed the same for more than
-            // 5 consecutive 100 ms polls. Each growth in length resets that count.
-            while (true)
+            // 5 consecutive 100 ms polls. Each growth in length resets that count. After 300 polls
+            // (about 30 s) the wait ends with what the page holds, so a page that fails to load or
+            // has no bulletin leaves an empty grid instead of waiting for good.
+            while (++pollCnt <= 300)
             {
                 System.Threading.Thread.Sleep(100);
                 // DoEvents keeps the WebView pumping messages between the blocking sleeps on the
@@ -698,33 +701,35 @@ namespace ExtendedForecast
         /// <summary>
         /// Returns the 13 rows in a fixed order, and fillNbsDataGrid reads them by position. The
         /// constants 10, 11 and 12 act here as plain array indexes. A label that is missing leaves
-        /// an empty string. Only CIG allows '-' so that -88 can be captured.
+        /// an empty string. Each capture starts with the space before the first column, so that
+        /// parseNbsReport's '|' falls between the 3-character columns. TMP and DPT allow '-' for
+        /// temperatures below zero, and CIG so that -88 can be captured.
         /// </summary>
         private string[] parseNbsStation(string record)
         {
             string[] result = new string[13];
 
-            var match = Regex.Match(record, @"TMP ([\s0-9|]+)");
+            var match = Regex.Match(record, @"TMP([\s\-0-9|]+)");
             result[0] = match.Groups[1].Value;
-            match = Regex.Match(record, @"DPT ([\s0-9|]+)");
+            match = Regex.Match(record, @"DPT([\s\-0-9|]+)");
             result[1] = match.Groups[1].Value;
-            match = Regex.Match(record, @"SKY ([\s0-9|]+)");
+            match = Regex.Match(record, @"SKY([\s0-9|]+)");
             result[2] = match.Groups[1].Value;
-            match = Regex.Match(record, @"WDR ([\s0-9|]+)");
+            match = Regex.Match(record, @"WDR([\s0-9|]+)");
             result[3] = match.Groups[1].Value;
-            match = Regex.Match(record, @"WSP ([\s0-9|]+)");
+            match = Regex.Match(record, @"WSP([\s0-9|]+)");
             result[4] = match.Groups[1].Value;
-            match = Regex.Match(record, @"GST ([\s0-9|]+)");
+            match = Regex.Match(record, @"GST([\s0-9|]+)");
             result[5] = match.Groups[1].Value;
-            match = Regex.Match(record, @"T03 ([\s0-9|]+)");
+            match = Regex.Match(record, @"T03([\s0-9|]+)");
             result[6] = match.Groups[1].Value;
-            match = Regex.Match(record, @"PRA ([\s0-9|]+)");
+            match = Regex.Match(record, @"PRA([\s0-9|]+)");
             result[7] = match.Groups[1].Value;
-            match = Regex.Match(record, @"PSN ([\s0-9|]+)");
+            match = Regex.Match(record, @"PSN([\s0-9|]+)");
             result[8] = match.Groups[1].Value;
-            match = Regex.Match(record, @"PPL ([\s0-9|]+)");
+            match = Regex.Match(record, @"PPL([\s0-9|]+)");
             result[9] = match.Groups[1].Value;
-            match = Regex.Match(record, @"PZR ([\s0-9|]+)");
+            match = Regex.Match(record, @"PZR([\s0-9|]+)");
             result[colVis] = match.Groups[1].Value;
             match = Regex.Match(record, @"VIS([\s0-9|]+)");
             result[colSky] = match.Groups[1].Value;
@@ -771,9 +776,9 @@ namespace ExtendedForecast
         {
             string[] result = new string[12];
 
-            var match = Regex.Match(record, @"TMP ([\s0-9|]+)");
+            var match = Regex.Match(record, @"TMP ([\s\-0-9|]+)");
             result[0] = match.Groups[1].Value;
-            match = Regex.Match(record, @"DPT ([\s0-9|]+)");
+            match = Regex.Match(record, @"DPT ([\s\-0-9|]+)");
             result[1] = match.Groups[1].Value;
             match = Regex.Match(record, @"SKY ([\s0-9|]+)");
             result[2] = match.Groups[1].Value;
@@ -793,7 +798,7 @@ namespace ExtendedForecast
             result[9] = match.Groups[1].Value;
             match = Regex.Match(record, @"PZR ([\s0-9|]+)");
             result[colVis] = match.Groups[1].Value;
-            match = Regex.Match(record, @"TXN ([\s0-9|]+)");
+            match = Regex.Match(record, @"TXN ([\s\-0-9|]+)");
             result[colSky] = match.Groups[1].Value;
 
             return result;
