@@ -1,5 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using DrariTia;
 using RouteTFRNamespace;
@@ -69,6 +72,20 @@ namespace Tests
                 string list = Path.Combine(Www, "tfr.faa.gov", "tfr2", "list.html");
                 string detail = Path.Combine(Www, "tfr.faa.gov", "save_pages", "detail_6_1234.html");
                 string oldList = File.ReadAllText(list), oldDetail = File.ReadAllText(detail);
+                // A list that cannot be read deletes nothing.
+                File.Delete(list);
+                try
+                {
+                    Start(out _, out _, "6/3456");
+                    DateTime end = DateTime.Now.AddSeconds(2);
+                    WaitFor(() => DateTime.Now > end);
+                }
+                finally
+                {
+                    File.WriteAllText(list, oldList);
+                }
+                Assert.Equal(3, Query(tfrDb, "select distinct tfrId from tfr").Count);
+
                 try
                 {
                     File.WriteAllLines(list, oldList.Split('\n').Where(l => !l.Contains("6/3456")).Select(l => l.Replace("12/10/2026", "12/13/2026")));
@@ -86,6 +103,49 @@ namespace Tests
                 Assert.Equal(new object[] { "6/1234", "12/13/2026", "December 21, 2026 at 2359 UTC", System.DBNull.Value }, rows[rows.Count - 2]);
                 Assert.Equal(new object[] { "6/1234", System.DBNull.Value, "", 20.0 }, rows.Last());
                 Assert.Equal(new[] { "6/1234", "6/2345" }, rows.Select(r => (string)r[0]).Distinct().OrderBy(s => s));
+            });
+        }
+
+        [Fact]
+        public void TheRefreshRedrawsTheRouteAndOutlivesAnOutage()
+        {
+            OnUi(() =>
+            {
+                AirportDb();
+                File.Delete(tfrDb);
+                RouteTFR tfr = Start(out DataGridView grid, out Button active, "6/3456");
+                tfr.NewRoute("KDCA", "RIC", "30");
+                Assert.Equal(2, grid.Rows.Count);
+
+                string list = Path.Combine(Www, "tfr.faa.gov", "tfr2", "list.html");
+                string oldList = File.ReadAllText(list);
+                string webRoot = Environment.GetEnvironmentVariable("DRARITIA_WEB_ROOT");
+                var timer = (System.Timers.Timer)typeof(RouteTFR).GetField("RefreshTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tfr);
+                try
+                {
+                    // 6/1234 is withdrawn: the next tick deletes it and takes it off the grid, on the
+                    // grid's own thread.
+                    File.WriteAllLines(list, oldList.Split('\n').Where(l => !l.Contains("6/1234")));
+                    int uiThread = Thread.CurrentThread.ManagedThreadId, rowThread = 0;
+                    ((System.Data.DataTable)grid.DataSource).RowChanged += (s, e) => rowThread = Thread.CurrentThread.ManagedThreadId;
+                    timer.Interval = 100;
+                    WaitFor(() => grid.Rows.Count == 1);
+                    Assert.Equal("6/2345", grid[0, 0].Value);
+                    Assert.Equal(uiThread, rowThread);
+
+                    // With the web out of reach, the ticks keep what is stored and shown.
+                    Environment.SetEnvironmentVariable("DRARITIA_WEB_ROOT", "http://127.0.0.1:1");
+                    DateTime end = DateTime.Now.AddSeconds(1);
+                    WaitFor(() => DateTime.Now > end);
+                    Assert.Equal("6/2345", grid[0, 0].Value);
+                    Assert.True(active.Visible);
+                }
+                finally
+                {
+                    timer.Stop();
+                    Environment.SetEnvironmentVariable("DRARITIA_WEB_ROOT", webRoot);
+                    File.WriteAllText(list, oldList);
+                }
             });
         }
     }

@@ -3,6 +3,7 @@ namespace DrariTia
     using ExcelDataReader;
     using System.Data;
     using System.Data.SQLite;
+    using System.Globalization;
     using System.Net;
     using System.Text;
     using System.Text.RegularExpressions;
@@ -316,7 +317,7 @@ namespace DrariTia
         private static double SecToRad(string s)
         {
             Match matchPos = Regex.Match(s, @"(\d+\.\d+)([NSEW])");
-            double pos = (double.Parse(matchPos.Groups[1].Value) / 3600 * Math.PI) / 180;  // Convert to Radian
+            double pos = (double.Parse(matchPos.Groups[1].Value, CultureInfo.InvariantCulture) / 3600 * Math.PI) / 180;  // Convert to Radian
             if (Regex.IsMatch(matchPos.Groups[2].Value, "[WS]"))
                 pos *= -1;
             return pos;

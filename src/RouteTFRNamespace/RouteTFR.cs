@@ -7,6 +7,7 @@ namespace RouteTFRNamespace
     using System.Data;
     using System.Data.SQLite;
     using System.Drawing;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Net.Http;
@@ -67,8 +68,10 @@ namespace RouteTFRNamespace
         */
         private void InitRefreshTimer()
         {
-            // Elapsed is raised on a thread-pool thread, not on the UI thread that owns the grid
-            // and button.
+            // Elapsed is raised on the UI thread of the grid's form, which owns the grid and button,
+            // and so are the awaits of OnRefresh: the refresh never runs beside the user's own use
+            // of them.
+            RefreshTimer.SynchronizingObject = dgv.FindForm();
             RefreshTimer.Elapsed += new ElapsedEventHandler(OnRefresh);
             RefreshTimer.AutoReset = true;
             RefreshTimer.Enabled = true;
@@ -130,12 +133,21 @@ namespace RouteTFRNamespace
         private async void OnRefresh(object source, ElapsedEventArgs e)
         {
             // The list is downloaded again on every tick, whether or not a route has been entered.
-            await DoTfrApiGet();
+            // When it cannot be read, the stored TFRs stay as they are until the next tick.
+            try
+            {
+                await DoTfrApiGet();
+            }
+            catch (Exception)
+            {
+            }
             if (tfrDbChanged || routeChanged)
             {
-                // routeChanged is cleared before the redraw, so a NewRoute that arrives during the
-                // redraw sets it again and is picked up on the next tick.
+                // routeChanged is cleared and the grid emptied before the redraw, so that a TFR
+                // deleted from the database leaves the grid.
                 routeChanged = false;
+                ActiveTfr_button.Visible = false;
+                tfrDataTable.Clear();
                 UpdateTFRsOnRoute();
                 tfrDbChanged = false;
             }
@@ -207,7 +219,7 @@ namespace RouteTFRNamespace
             // apCoord[0] is latitude and apCoord[1] is longitude. They are compared directly with
             // the TFR centres, which are stored in radians.
             double[] apCoord = new double[2];
-            SQLiteConnection dbConn = new SQLiteConnection(string.Format("Data Source={0};Version=3", Support.GetApDbFile()));
+            using SQLiteConnection dbConn = new SQLiteConnection(string.Format("Data Source={0};Version=3", Support.GetApDbFile()));
             dbConn.Open();
             string sqlCmd = "SELECT lat, lon, mvar FROM airports WHERE id = @ap OR icao = @ap";
             SQLiteCommand cmd = new SQLiteCommand(sqlCmd, dbConn);
@@ -379,10 +391,9 @@ namespace RouteTFRNamespace
         */
         public static double GetGCdistNm(double lat1, double lon1, double lat2, double lon2)
         {
-            // Spherical law of cosines. Inputs are in radians and the result is in nm. The result
-            // is NaN if rounding pushes the argument slightly above 1, which can happen for
-            // identical points.
-            return 3437.746771 * Math.Acos(Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lon1 - lon2));
+            // Spherical law of cosines. Inputs are in radians and the result is in nm. Rounding can
+            // push the argument slightly above 1 for identical points, so it is held at 1.
+            return 3437.746771 * Math.Acos(Math.Min(1, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lon1 - lon2)));
         }
 
         /**
@@ -572,11 +583,11 @@ namespace RouteTFRNamespace
                             ClearMarkForDelete(tfrNumber);
                             rowNum++;
                         }
+                        // Only a list that was read deletes the TFRs it no longer names; a failed
+                        // request or an unknown page keeps them all.
+                        DeleteMarkedRecords();
                     }
                 }
-                // This runs even when the request fails. In that case every record is still
-                // marked, and all of them are deleted.
-                DeleteMarkedRecords();
             }
         }
 
@@ -725,7 +736,7 @@ namespace RouteTFRNamespace
                 // point without an "NM" radius in its text gets 5 nm.
                 if (Regex.IsMatch(doc.DocumentNode.InnerText, "Region bounded by:", RegexOptions.Singleline))
                 {
-                    foreach (HtmlNode n in doc.DocumentNode.SelectNodes("//table/tr/td/table/tr/td/table/tr"))
+                    foreach (HtmlNode n in doc.DocumentNode.SelectNodes("//table/tr/td/table/tr/td/table/tr") ?? Enumerable.Empty<HtmlNode>())
                     {
                         if (n != null)
                         {
@@ -744,7 +755,7 @@ namespace RouteTFRNamespace
                                 {
                                     radius3 = m4.Groups[1].Value;
                                 }
-                                InsertTfrCoor(tfrNumber, "", "", lat3, lon3, double.Parse(radius3));
+                                InsertTfrCoor(tfrNumber, "", "", lat3, lon3, double.Parse(radius3, CultureInfo.InvariantCulture));
                             }
                         }
                     }
@@ -752,7 +763,7 @@ namespace RouteTFRNamespace
                     return;
                 }
 
-                foreach (HtmlNode n3 in doc.DocumentNode.SelectNodes("//table/tr/td/table"))
+                foreach (HtmlNode n3 in doc.DocumentNode.SelectNodes("//table/tr/td/table") ?? Enumerable.Empty<HtmlNode>())
                 {
                     if (n3 != null)
                     {
@@ -770,7 +781,7 @@ namespace RouteTFRNamespace
                                 {
                                     double lat3 = convertLatLon(m3.Groups[1].Value) * 0.017453292519943295;
                                     double lon3 = convertLatLon(m3.Groups[2].Value) * 0.017453292519943295;
-                                    InsertTfrCoor(tfrNumber, "", "", lat3, lon3, double.Parse(m3.Groups[3].Value));
+                                    InsertTfrCoor(tfrNumber, "", "", lat3, lon3, double.Parse(m3.Groups[3].Value, CultureInfo.InvariantCulture));
                                 }
                             }
                         }
