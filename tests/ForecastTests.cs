@@ -42,12 +42,11 @@ namespace Tests
                 Assert.All(rows.Where(r => r.Cells[0].Value.ToString().Length == 15), r => Assert.StartsWith("2026-12-", (string)r.Cells[2].Value));
                 Assert.Equal("2026-12-13 15:00", rows[0].Cells[2].Value);
 
-                string[] Cells(string key) => ForecastTests.Cells(forecast, key);
-                Assert.Equal(new[] { "KDCA", "0", "0", "V", "1/34", "1/34", "Calm", "10", "Clear", "Rain: 70%, Snow: 20%" }, Cells("2026-12-13:1500:0000:KDCA"));
-                Assert.Equal(new[] { "KDCA", "0", "0", "M", "8/48", "2/37", "220°@12", "4", "Broken at 2500", "Rain: 10%, Thuderstorm: 30%" }, Cells("2026-12-13:1800:0000:KDCA"));
+                Assert.Equal(new[] { "KDCA", "0", "0", "V", "1/34", "1/34", "Calm", "10", "Clear", "Rain: 70%, Snow: 20%" }, Cells(forecast, "2026-12-13:1500:0000:KDCA"));
+                Assert.Equal(new[] { "KDCA", "0", "0", "M", "8/48", "2/37", "220°@12", "4", "Broken at 2500", "Rain: 10%, Thuderstorm: 30%" }, Cells(forecast, "2026-12-13:1800:0000:KDCA"));
                 Assert.Equal(new[] { Color.LightGreen, Color.LightBlue }, new[] { 1, 4 }.Select(i => rows[i].DefaultCellStyle.BackColor));
                 // An NBE row: no flight rule or visibility, the sky from the spread.
-                Assert.Equal(new[] { "KDCA", "0", "0", null, "11/52", "9/49", "220°@17G23", null, "Scattered at 0 to 800", "Rain: 60%, Thuderstorm: 20%" }, Cells("2026-12-16:1200:0000:KDCA"));
+                Assert.Equal(new[] { "KDCA", "0", "0", null, "11/52", "9/49", "220°@17G23", null, "Scattered at 0 to 800", "Rain: 60%, Thuderstorm: 20%" }, Cells(forecast, "2026-12-16:1200:0000:KDCA"));
                 forecast.Dispose();
             });
         }
